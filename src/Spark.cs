@@ -1,0 +1,68 @@
+using System;
+using System.Drawing;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
+
+namespace Nucleus
+{
+	/// <summary>
+	/// Summary description for Spark.
+	/// </summary>
+	public class Spark
+	{
+		// Array of spark effects;
+		private const int numSparks = 48;
+		CustomVertex.PositionColored[] sparks = null;
+		Vector3[] finalPositions = null;
+		Vector3 triangle1;
+		Vector3 triangle2;
+		static readonly int[] sparkColors = new int[] {
+			Color.LawnGreen.ToArgb(), Color.Yellow.ToArgb(),
+			Color.Cyan.ToArgb()};
+		float[] velocity = null;
+		float totalTime;
+		bool deleteMe;
+
+		//get property
+		public bool DeleteMe
+		{
+			get { return deleteMe; }
+		}
+		public void UpdatePosition(float elapsedTime)
+		{
+			totalTime += elapsedTime;
+			// Each burst lives for 0.7 seconds, after which the owner is expected to remove it.
+			if(totalTime > 0.7f)
+			{
+				deleteMe = true;
+			}
+			else
+			{
+				// Each spark is a triangle of three vertices; only the first moves along its
+				// direction, and the other two follow at fixed offsets so the shape keeps its
+				// size.
+				for(int i=0; i<numSparks; i+=3)
+				{
+					sparks[i].Position = sparks[i].Position
+						+ Vector3.Scale(finalPositions[i], velocity[i]*elapsedTime);
+					sparks[i+1].Position = Vector3.Subtract(sparks[i].Position, 
+						triangle1);
+					sparks[i+2].Position = Vector3.Subtract(sparks[i].Position, 
+						triangle2);
+				}
+			}
+		}
+		public void Draw(Device dev)
+		{
+			dev.VertexFormat = CustomVertex.PositionColored.Format;
+			// Lighting is off so the per-vertex colours show unshaded, then turned back on for the
+			// lit meshes drawn afterwards.
+			dev.RenderState.ColorVertex = true;	// lighting disabled first and then enabled
+			dev.RenderState.Lighting = false;
+
+			// 48 vertices make 16 triangles in the list, so the count must follow numSparks.
+			dev.DrawUserPrimitives(PrimitiveType.TriangleList, 16, sparks);
+			dev.RenderState.Lighting = true;		// enable light for drawing other stuff
+		}
+	}
+}

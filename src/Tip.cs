@@ -1,0 +1,157 @@
+using System.Drawing;
+using Microsoft.DirectX;
+using Microsoft.DirectX.Direct3D;
+
+namespace Nucleus
+{
+	/// <summary>
+	/// This is used to create a "tip"
+	/// </summary>
+	public class Tip
+	{
+		#region Stuff
+
+		const float moveRate = 200.0f;
+		Font tipFont;
+		Sprite tipSprite;
+		Texture tipTexture; 
+		Vector3 tipPosition;
+		Vector3 tipCenter;
+		Rectangle tipRect;
+		Rectangle tipRect2;
+		string tipString;
+		TipStates tipState;
+		float tipTime;
+		float startHeight;
+		float textAlpha;
+		Color textColor;
+		Color textColor2;
+		bool deleteMe = false;
+		public bool DeleteMe
+		{
+			get
+			{
+				return deleteMe;
+			}
+		}
+		#endregion
+		/// <summary>
+		/// Runs the note panel one step per frame, with elapsedTime in seconds, through Paused,
+		/// Rising, AlphaIn, Steady, AlphaOut and Falling. DeleteMe turns true once the panel is
+		/// back down.
+		/// </summary>
+		public void Update( float elapsedTime )
+		{
+			//see what state are in
+			if( tipState == TipStates.Paused )
+			{
+				tipTime -= elapsedTime;
+				if( tipTime <= 0.0f )
+				{
+					tipState = TipStates.Rising;
+					// tipTime is reused as the time the text stays fully opaque in Steady.
+					tipTime = 3.0f;
+				}
+			}
+			else if( tipState == TipStates.Rising )
+			{
+				// Screen Y grows downward, so this raises the panel. At 200 per second the
+				// 196-unit rise takes about 0.98 s.
+				tipPosition.Y -= moveRate * elapsedTime;
+				if( tipPosition.Y <= startHeight - 196)
+					tipState = TipStates.AlphaIn;
+
+			}
+			else if( tipState == TipStates.AlphaIn )
+			{
+				//set up next color							
+				textAlpha += ( 250.0f * elapsedTime );
+				// At 250 per second a full 0 to 255 fade takes about 1 s. Alpha is capped at 255
+				// because Color.FromArgb throws above that.
+				if( textAlpha >= 255 )
+				{
+					textColor = Color.FromArgb(255, Color.Orange );
+					textColor2 = Color.FromArgb(255, Color.White);
+					tipState = TipStates.Steady;
+				}
+				else
+				{
+					textColor = Color.FromArgb((int)textAlpha, Color.Orange );
+					textColor2 = Color.FromArgb((int)textAlpha, Color.White );
+				}
+
+				
+			}
+			else if( tipState == TipStates.Steady )
+			{
+				tipTime -= elapsedTime;
+				if( tipTime <= 0.0f )
+					tipState = TipStates.AlphaOut;
+			}
+			else if( tipState == TipStates.AlphaOut )
+			{
+				// This is clamped at zero for the same reason, since a negative alpha would throw.
+				textAlpha -= ( 250.0f * elapsedTime );
+				//alpha blend away
+				if( textAlpha <= 0.0f )
+				{
+					textColor = Color.FromArgb(0, Color.Orange );
+					textColor2 = Color.FromArgb(0, Color.White );
+					tipState = TipStates.Falling;
+				}
+				else
+				{
+					textColor = Color.FromArgb((int)textAlpha, Color.Orange );
+					textColor2 = Color.FromArgb((int)textAlpha, Color.White );
+				}
+			}			
+			else if( tipState == TipStates.Falling )
+			{
+				tipPosition.Y += moveRate * elapsedTime;
+				// The fall ends at the height where Rising began.
+				if( tipPosition.Y >= startHeight)
+					deleteMe = true;
+			}
+
+
+		}
+		~Tip()
+		{
+			Dispose();
+		} 
+		/// <summary>
+		/// dispose of tip
+		/// </summary>
+		public void Dispose()
+		{
+			// Each field is nulled after disposal, so a later call from the finalizer does
+			// nothing.
+			if( tipSprite != null )
+			{
+				tipSprite.Dispose();
+				tipSprite = null;
+			}
+			if( tipTexture != null )
+			{
+				tipTexture.Dispose();
+				tipTexture = null;
+			}
+			if( tipFont != null )
+			{
+				tipFont.Dispose();
+				tipFont = null;
+			}
+		}
+		/// <summary>
+		/// draw the tip
+		/// </summary>
+		public void Draw(Device device)
+		{
+			tipSprite.Begin(SpriteFlags.AlphaBlend );
+			tipSprite.Draw( tipTexture, tipCenter, tipPosition, Color.FromArgb(-1426063361 ) ); //semitransparent white 0xAAFFFFFF is too large for a signed int, so it is written as a negative number
+			tipFont.DrawText(tipSprite, "Lab Notes:", tipRect2, DrawTextFormat.Center | DrawTextFormat.NoClip, textColor2 );
+			tipFont.DrawText(tipSprite, tipString, tipRect, DrawTextFormat.WordBreak | DrawTextFormat.Center | DrawTextFormat.NoClip, textColor );
+			tipSprite.End();
+		}
+	}
+}

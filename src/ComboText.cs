@@ -12,6 +12,17 @@ namespace Nucleus
 		private Color baseColor;
 		private Rectangle rect;
 
+		/// <summary>
+		/// The text starts fully opaque, centred on the given point.
+		/// </summary>
+		public ComboText(Color color, Point location, string text)
+		{
+			curAlpha = 255;
+			baseColor = color;
+			this.text = text;
+			rect = new Rectangle(location.X, location.Y, 0, 0);
+		}
+
 		public Rectangle Rect
 		{
 			get	{ return rect; }

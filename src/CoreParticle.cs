@@ -27,6 +27,17 @@ namespace Nucleus
 		{
 		}
 
+		/// <summary>
+		/// The first particle made creates the shared mesh.
+		/// </summary>
+		public CoreParticle(Direct3D.Device dev, int id, Color color)
+		{
+			if(particleMesh == null)
+				particleMesh = Direct3D.Mesh.Sphere(dev,sphereRadius,sphereSlices,sphereStacks);
+			particleID = id;
+			SetColor = color;
+		}
+
 		public int ParticleID
 		{
 			get 

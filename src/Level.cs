@@ -402,7 +402,7 @@ namespace Nucleus
                 Vector3 pos = Vector3.Multiply(v1, -600f);
 
                 //check to see if it's on screen
-                float maxDistance = orbits[particles[selectedParticleID].OrbitID].MaxSize;
+                float maxDistance = (float)orbits[particles[selectedParticleID].OrbitID].MaxSize;
 
                 // On an outer orbit, the drag radius is capped by the smallest MaxSize among the
                 // combo's particles from inner orbits, so those particles are not pulled past
@@ -418,7 +418,7 @@ namespace Nucleus
                         {
                             if (particles[w].OrbitID < particles[selectedParticleID].OrbitID && maxDistance > orbits[particles[w].OrbitID].MaxSize)
                             {
-                                maxDistance = orbits[particles[w].OrbitID].MaxSize;
+                                maxDistance = (float)orbits[particles[w].OrbitID].MaxSize;
                             }
                         }
                     }

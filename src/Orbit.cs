@@ -22,6 +22,21 @@ namespace Nucleus
 		private OrbitStates orbitState;
 		private Ellipse ellipse;
 
+		/// <summary>
+		/// An orbit starts at rest: a circle of width and height maxSize around the origin.
+		/// </summary>
+		public Orbit(int orbitID, double maxSize, int orbitColor, float retToNormSpeed)
+		{
+			this.orbitID = orbitID;
+			this.maxSize = maxSize;
+			this.orbitColor = orbitColor;
+			this.retToNormSpeed = retToNormSpeed;
+			curWidth = curHeight = maxSize;
+			ellipse = new Ellipse(maxSize, maxSize, 0.0);
+			orbitMesh = ellipse.EllipseMesh;
+			orbitState = OrbitStates.NORMAL;
+		}
+
 		public ArrayList OrbitMesh
 		{
 			get { return orbitMesh; }
@@ -139,6 +154,23 @@ namespace Nucleus
 				newHeight = System.Math.Min(maxSize, curHeight+delta);
 			}
 			this.UpdateEllipse(newWidth, newHeight, curTheta);
+		}
+
+		/// <summary>
+		/// Draws the mesh as an unlit line strip; the World set here is the one the sparks drawn
+		/// after the orbits use.
+		/// </summary>
+		public void Draw(Device dev)
+		{
+			CustomVertex.PositionColored[] vertices = new CustomVertex.PositionColored[orbitMesh.Count];
+			for(int i=0; i<orbitMesh.Count; ++i)
+				vertices[i] = new CustomVertex.PositionColored((Vector3)orbitMesh[i], orbitColor);
+
+			dev.Transform.World = Matrix.Translation(origin);
+			dev.VertexFormat = CustomVertex.PositionColored.Format;
+			dev.RenderState.Lighting = false;
+			dev.DrawUserPrimitives(PrimitiveType.LineStrip, vertices.Length-1, vertices);
+			dev.RenderState.Lighting = true;
 		}
 	}
 }

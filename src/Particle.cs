@@ -18,6 +18,16 @@ namespace Nucleus
 		private int rpm;
 		private float time;
 
+		/// <summary>
+		/// A new particle is free on its orbit; the caller places it on the orbit's mesh.
+		/// </summary>
+		public Particle(Device dev, int id, Color color, int orbitID, int rpm) : base(dev, id, color)
+		{
+			this.orbitID = orbitID;
+			this.rpm = rpm;
+			particleState = ParticleStates.FREE;
+		}
+
 		public ParticleStates ParticleState
 		{
 			get { return particleState; }	

@@ -23,6 +23,32 @@ namespace Nucleus
 		float totalTime;
 		bool deleteMe;
 
+		/// <summary>
+		/// Sixteen small triangles burst out from the position, evenly around it, each at its own
+		/// speed; the leading vertex has the particle's colour, the others the spark colours.
+		/// </summary>
+		public Spark(Vector3 position, int color)
+		{
+			Random rand = new Random();
+			sparks = new CustomVertex.PositionColored[numSparks];
+			finalPositions = new Vector3[numSparks];
+			velocity = new float[numSparks];
+			triangle1 = new Vector3(2.0f, 0.0f, 0.0f);
+			triangle2 = new Vector3(0.0f, 2.0f, 0.0f);
+
+			for(int i=0; i<numSparks; i+=3)
+			{
+				double angle = i*2.0*Math.PI/numSparks;
+				finalPositions[i] = new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0.0f);
+				velocity[i] = 30.0f + (float)rand.NextDouble()*40.0f;
+				sparks[i] = new CustomVertex.PositionColored(position, color);
+				sparks[i+1] = new CustomVertex.PositionColored(Vector3.Subtract(position, triangle1),
+					sparkColors[rand.Next(sparkColors.Length)]);
+				sparks[i+2] = new CustomVertex.PositionColored(Vector3.Subtract(position, triangle2),
+					sparkColors[rand.Next(sparkColors.Length)]);
+			}
+		}
+
 		//get property
 		public bool DeleteMe
 		{

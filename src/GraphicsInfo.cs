@@ -1,0 +1,9 @@
+namespace Nucleus
+{
+	/// <summary>
+	/// One entry of DeviceList.AdapterInfo.
+	/// </summary>
+	public class GraphicsInfo
+	{
+	}
+}

@@ -12,6 +12,14 @@ namespace Nucleus
 		private float alpha;
 		private Rectangle rect;
 
+		public CreditText(string text, Color color, Rectangle rect, float alpha)
+		{
+			this.text = text;
+			this.color = color;
+			this.rect = rect;
+			this.alpha = alpha;
+		}
+
 		public string Text
 		{
 			get { return text; }

@@ -51,11 +51,45 @@ namespace Nucleus
 			get { return deleteMe; }
 		}
 
+		/// <summary>
+		/// The first four lines wait under the logo to fade in; the rest start below the screen.
+		/// The ending credits add a closing pair, which fades out with the logo.
+		/// </summary>
+		public Credits(Device device, bool endGame)
+		{
+			this.endGame = endGame;
+
+			creditsSprite = new Sprite(device);
+			creditsFont = new Microsoft.DirectX.Direct3D.Font(device, new System.Drawing.Font("Arial", 16));
+			logoTexture = TextureLoader.FromFile(device, GameEngine.MediaPath + @"textures\logo.png");
+			logoPosition.X = device.Viewport.Width / 2;
+
+			int width = device.Viewport.Width;
+			int y = halfScreenHeight - 90;
+			creditText = new ArrayList();
+			creditText.Add(new CreditText("Game design and programming", Color.Orange, new Rectangle(0, y, width, singleSpace), 0.0f));
+			creditText.Add(new CreditText("Sam Carter", Color.White, new Rectangle(0, y += singleSpace, width, singleSpace), 0.0f));
+			creditText.Add(new CreditText("Published by", Color.Orange, new Rectangle(0, y += doubleSpace, width, singleSpace), 0.0f));
+			creditText.Add(new CreditText("Blue Lantern Games", Color.White, new Rectangle(0, y += singleSpace, width, singleSpace), 0.0f));
+
+			y = Constants.game_height;
+			creditText.Add(new CreditText("\u00a9 2005 Blue Lantern Games", Color.LightGray, new Rectangle(0, y, width, singleSpace), 255.0f));
+			creditText.Add(new CreditText("Thanks for playing!", Color.White, new Rectangle(0, y += doubleSpace, width, singleSpace), 255.0f));
+			if(endGame)
+			{
+				creditText.Add(new CreditText("Congratulations!", Color.Orange, new Rectangle(0, y += doubleSpace, width, singleSpace), 255.0f));
+				creditText.Add(new CreditText("You have mastered the Nucleus.", Color.White, new Rectangle(0, y += singleSpace, width, singleSpace), 255.0f));
+			}
+
+			creditState = CreditStates.Waiting;
+			creditsTime = 1.0f;
+		}
+
 		public void Update(float elapsedTime)
 		{
 			switch(creditState)
 			{
-				case CreditStates.Initial:
+				case CreditStates.Waiting:
 					creditsTime -= elapsedTime;
 
 					if(creditsTime <= 0.0f)

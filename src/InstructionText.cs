@@ -10,6 +10,12 @@ namespace Nucleus{
 		Color color;
 		Rectangle rect;
 
+		public InstructionText(string text, Color color, Rectangle rect){
+			this.text = text;
+			this.color = color;
+			this.rect = rect;
+		}
+
 		public string Text{
 			get{
 				return text;

@@ -36,9 +36,57 @@ namespace Nucleus
 		Texture logoTexture;		
 		Vector3 logoCenter;
 		Vector3 logoPosition;
-		Font menuFont;
+		Microsoft.DirectX.Direct3D.Font menuFont;
 
 
+		#region Constructor
+		/// <summary>
+		/// Runs before any device exists, so it only adds buttons 1 to 7; OnResetDevice places them.
+		/// </summary>
+		public MainScreen( Framework sampleFramework ) : base( sampleFramework )
+		{
+			string[] names = { "New Game", "Continue", "Select Level", "Arcade Mode", "Instructions", "Credits", "Quit" };
+			for( int i = 0; i < numButtons; ++i )
+			{
+				AddButton( i + 1, names[i], 0, 0, controlWidth, controlHeight );
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Lays the buttons out in a centred column between the logo and the credit line, and
+		/// makes the sprite and font for the new device.
+		/// </summary>
+		public void OnResetDevice( DeviceEventArgs e )
+		{
+			SurfaceDescription desc = e.BackBufferDescription;
+
+			//main dialog
+			SetLocation(0, 0);
+			SetSize(desc.Width, desc.Height);
+
+			// The column ends 4 pixels above the credit line's top; at 480 high it starts at 66,
+			// just under the 64-pixel logo.
+			int buttonX = desc.Width/2 - controlWidth/2;
+			int buttonY = desc.Height - 25 - 4 - numButtons*(controlHeight + controlSpacing) + controlSpacing;
+			for( int i = 0; i < numButtons; ++i )
+			{
+				GetButton( i + 1 ).SetLocation( buttonX, buttonY + i*(controlHeight + controlSpacing) );
+			}
+
+			logoSprite = new Sprite( e.Device );
+			menuFont = new Microsoft.DirectX.Direct3D.Font( e.Device, new System.Drawing.Font( "Arial", 9 ) );
+		}
+
+		/// <summary>
+		/// Loads the logo and centres it at the top of the screen.
+		/// </summary>
+		public void InitTextures( Device device )
+		{
+			logoTexture = TextureLoader.FromFile( device, GameEngine.MediaPath + @"textures\logo.png" );
+			logoCenter = new Vector3( 128, 32, 0 );
+			logoPosition = new Vector3( device.Viewport.Width/2, 33, 0 );
+		}
 
 		#region MyRegion
 		/// <summary>

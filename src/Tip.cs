@@ -12,7 +12,7 @@ namespace Nucleus
 		#region Stuff
 
 		const float moveRate = 200.0f;
-		Font tipFont;
+		Microsoft.DirectX.Direct3D.Font tipFont;
 		Sprite tipSprite;
 		Texture tipTexture; 
 		Vector3 tipPosition;
@@ -35,6 +35,33 @@ namespace Nucleus
 			}
 		}
 		#endregion
+		/// <summary>
+		/// Makes a 256x128 panel waiting below the bottom right of the screen, so that once risen
+		/// by 196 it sits fully on screen under its heading and word-wrapped text.
+		/// </summary>
+		public Tip( string tipString, Device device )
+		{
+			this.tipString = tipString;
+			tipFont = new Microsoft.DirectX.Direct3D.Font( device, new System.Drawing.Font( "Arial", 11 ) );
+			tipSprite = new Sprite( device );
+			tipTexture = TextureLoader.FromFile( device, GameEngine.MediaPath + @"textures\tip.png" );
+
+			// The panel's centre starts 36 below its fully hidden height and ends 32 above the bottom.
+			startHeight = Constants.game_height + 100;
+			tipCenter = new Vector3( 128, 64, 0 );
+			tipPosition = new Vector3( device.Viewport.Width - 144, startHeight, 0 );
+
+			int left = (int)tipPosition.X - 128;
+			int top = (int)startHeight - 196 - 64;
+			tipRect2 = new Rectangle( left, top + 8, 256, 20 );
+			tipRect = new Rectangle( left + 12, top + 34, 232, 88 );
+
+			tipState = TipStates.Paused;
+			tipTime = 3.0f;
+			textAlpha = 0.0f;
+			textColor = Color.FromArgb( 0, Color.Orange );
+			textColor2 = Color.FromArgb( 0, Color.White );
+		}
 		/// <summary>
 		/// Runs the note panel one step per frame, with elapsedTime in seconds, through Paused,
 		/// Rising, AlphaIn, Steady, AlphaOut and Falling. DeleteMe turns true once the panel is

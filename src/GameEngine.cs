@@ -608,6 +608,7 @@ namespace Nucleus{
 			isMainMenuShowing = false;
 			isSelectScreenShowing = false;
 			levelNumber = levelSelectScreen.SelectedLevel;
+			sampleFramework.Pause(false, false);
 			LoadCurrentLevel();
 		}
 		
@@ -623,6 +624,7 @@ namespace Nucleus{
 		void OnInstructions(object sender, EventArgs e){
 			instructions = new Instructions(sampleFramework.Device);
 			isMainMenuShowing = false;
+			sampleFramework.Pause(false, false);
 			isInstructionsShowing = true;
 		}
 		
@@ -632,6 +634,7 @@ namespace Nucleus{
 			sounds.ChangeSoundtrack(1);
 			credits = new Credits(sampleFramework.Device, false);
 			isMainMenuShowing = false;
+			sampleFramework.Pause(false, false);
 			isCreditsShowing = true;
 		}
 		

@@ -108,6 +108,27 @@ namespace Nucleus.Tests
 		}
 
 		[Fact]
+		public void AWonLevelLeadsToTheNextAndALostOneBackToTheMenu()
+		{
+			AtMenu();
+			ClickControl(Engine.mainScreen, 1);
+			Game.Frames(60, 0.05f);
+			typeof(Level).GetField("numberOfCombos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CurrentLevel, 3);
+			Game.Frames(45, 0.05f);
+			Assert.True(CurrentLevel.IsGameWon);
+			Game.Frames(10, 0.05f);
+			Assert.Equal(2, Game.Private<int>(CurrentLevel, "levelID"));
+			Assert.Equal("Highest_Level_Reached\t:2", File.ReadAllLines(GameEngine.MediaPath + "PlayerProfile.dat")[0]);
+
+			typeof(Level).GetField("elapsedTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CurrentLevel, 1000.0f);
+			Game.Frames(95, 0.05f);
+			Assert.True(CurrentLevel.IsGameOver && !CurrentLevel.IsGameWon);
+			Game.Frames(10, 0.05f);
+			Assert.Null(CurrentLevel);
+			Assert.True(Flag("isMainMenuShowing"));
+		}
+
+		[Fact]
 		public void EscapePausesToTheMenuAndEscapeAgainResumes()
 		{
 			AtMenu();
@@ -276,6 +297,7 @@ namespace Nucleus.Tests
 			{
 				Game.Framework.Window.FormClosing -= keepOpen;
 				Set("canClose", false);
+				typeof(Framework).GetField("isClosing", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Game.Framework, false);
 			}
 			Assert.True(closing);
 		}

@@ -211,10 +211,6 @@ namespace Microsoft.DirectX.Direct3D
 				Position = position;
 				Color = color;
 			}
-
-			public PositionColored(float x, float y, float z, int color) : this(new Vector3(x, y, z), color)
-			{
-			}
 		}
 	}
 

@@ -14,10 +14,6 @@ namespace Microsoft.DirectX.Direct3D
 
 	public struct IntersectInformation
 	{
-		/// <summary>
-		/// Where the ray meets the mesh: origin + Dist * direction.
-		/// </summary>
-		public float Dist;
 	}
 
 	/// <summary>
@@ -67,10 +63,8 @@ namespace Microsoft.DirectX.Direct3D
 			float d = b * b - 4 * a * c;
 			if (d < 0)
 				return false;
-			float near = (-b - (float)Math.Sqrt(d)) / (2 * a);
-			float far = (-b + (float)Math.Sqrt(d)) / (2 * a);
-			closestHit.Dist = near >= 0 ? near : far;
-			return far >= 0;
+			// The far crossing ahead of the origin means a hit, also from inside the sphere.
+			return (-b + (float)Math.Sqrt(d)) / (2 * a) >= 0;
 		}
 
 		public void Dispose()

@@ -67,8 +67,6 @@ namespace Microsoft.Samples.DirectX.UtilityToolkit
 		/// </summary>
 		public enum WindowMessage
 		{
-			KeyDown = 0x0100,
-			MouseMove = 0x0200,
 			LeftButtonDown = 0x0201,
 			LeftButtonUp = 0x0202,
 			LeftButtonDoubleClick = 0x0203,

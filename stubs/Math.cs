@@ -178,11 +178,6 @@ namespace Microsoft.DirectX
 			return new Matrix(N.Matrix4x4.CreateTranslation(v.ToNumerics()));
 		}
 
-		public static Matrix Translation(float x, float y, float z)
-		{
-			return new Matrix(N.Matrix4x4.CreateTranslation(x, y, z));
-		}
-
 		/// <summary>
 		/// Roll about Z, then pitch about X, then yaw about Y (angles in radians).
 		/// </summary>

@@ -26,7 +26,7 @@ namespace Nucleus.Tests
 			Assert.True(p.Pick(Matrix.Identity, new Vector3(35, 5, 215), down));
 			Assert.False(p.Pick(Matrix.Identity, new Vector3(45, 0, 215), down));
 			// The world transform moves the particle with it.
-			Assert.True(p.Pick(Matrix.Translation(15, 0, 0), new Vector3(45, 0, 215), down));
+			Assert.True(p.Pick(Matrix.Translation(new Vector3(15, 0, 0)), new Vector3(45, 0, 215), down));
 
 			Assert.True(p.CollisionTest(new Vector3(49, 0, 0)));
 			Assert.False(p.CollisionTest(new Vector3(51, 0, 0)));

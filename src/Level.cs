@@ -655,6 +655,7 @@ namespace Nucleus
                                     {
                                         temp = new Combo(combos.Count, pTemp.ParticleID);
                                         pTemp.ComboID = combos.Count;
+                                        combos.Add(temp);
                                     }
                                     else
                                     {

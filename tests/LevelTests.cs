@@ -164,6 +164,32 @@ namespace Nucleus.Tests
 		}
 
 		[Fact]
+		public void FreeParticleTouchingAChainShiftedByAClashJoinsAComboInTheList()
+		{
+			Level level = NewLevel(1);
+			Particle held = P(level, 0), a = P(level, 1), b = P(level, 2), late = P(level, 5);
+			Keep(level, 0, 1, 2, 5);
+			a.SetColor = b.SetColor = late.SetColor = Color.Yellow;
+			Point at = Screen(held.Position);
+			level.OnMouseClick(at.X, at.Y, Game.Device, Matrix.Identity);
+
+			// Two free particles meet while one is held: a chain, combo 1.
+			b.Position = a.Position + new Vector3(0, 12, 0);
+			Frames(level, 2, 0.02f);
+			ArrayList combos = Get<ArrayList>(level, "combos");
+			Assert.Equal(2, combos.Count);
+			Assert.Equal(1, a.ComboID);
+
+			// A clash on the held particle removes combo 0; the chain moves down to index 0.
+			level.RemoveCombo(ParticleStates.DECAYING_NUCEUS, Game.Device, 0);
+			late.Position = a.Position + new Vector3(12, 0, 0);
+			Frames(level, 1, 0.02f);
+			Assert.Equal(ParticleStates.PARTICLE_CONTROLLED, late.ParticleState);
+			Assert.Equal(2, combos.Count);
+			Assert.Contains((object)5, ((Combo)combos[late.ComboID]).ComboList.ToArray());
+		}
+
+		[Fact]
 		public void MeetingTheGoalsWinsLevelOneInItsFirstMinuteAndThenNothingMoves()
 		{
 			Level level = NewLevel(1);

@@ -12,7 +12,8 @@ namespace Nucleus.Tests
 {
 	/// <summary>
 	/// Starts the game as GameEngine.Main joins it, without the blocking message loop, so that
-	/// tests drive its frames, mouse and keys. The player profile is put back when the tests end.
+	/// tests drive its frames, mouse and keys. The game starts from a profile at level 1, whatever
+	/// the player has reached, and the player's profile is put back when the tests end.
 	/// </summary>
 	public static class Game
 	{
@@ -32,6 +33,7 @@ namespace Nucleus.Tests
 			string profilePath = GameEngine.MediaPath + "PlayerProfile.dat";
 			string profile = File.ReadAllText(profilePath);
 			AppDomain.CurrentDomain.ProcessExit += delegate { File.WriteAllText(profilePath, profile); };
+			File.WriteAllText(profilePath, "Highest_Level_Reached\t:1" + profile.Substring(profile.IndexOf('\n')));
 
 			Framework = new Framework();
 			Engine = new GameEngine(Framework);

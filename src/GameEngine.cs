@@ -282,6 +282,9 @@ namespace Nucleus{
 			int songNum;	// the num of soon name
 
 			// Load Level
+			if (currentLevel != null){
+				currentLevel.Dispose();
+			}
 			if (levelNumber > 0){
 				// Levels cycle through soundtracks 0 to 5, e.g. level 7 uses track 1.
 				songNum = levelNumber%6;
@@ -509,6 +512,7 @@ namespace Nucleus{
 					levelSelectScreen = null;
 					isSelectScreenShowing = false;
 					isMainMenuShowing = true;
+					return;
 				}
 			}
 			// Close Credits

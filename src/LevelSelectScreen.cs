@@ -99,7 +99,7 @@ namespace Nucleus
 			{
 				GetRadioButton( i ).SetLocation( radioButtonX, radioButtonY+=(controlHeight+controlSpacing) );
 			}
-			GetButton( 100 ).SetLocation( radioButtonX, radioButtonY+= buttonHeight*2  );
+			GetButton( 100 ).SetLocation( desc.Width / 2 - 65, radioButtonY+=73 );
 		}
 
 		/// <summary>

@@ -97,6 +97,7 @@ namespace Nucleus
 				// because Color.FromArgb throws above that.
 				if( textAlpha >= 255 )
 				{
+					textAlpha = 255.0f;
 					textColor = Color.FromArgb(255, Color.Orange );
 					textColor2 = Color.FromArgb(255, Color.White);
 					tipState = TipStates.Steady;

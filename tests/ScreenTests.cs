@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.DirectX.Direct3D;
 using Microsoft.Samples.DirectX.UtilityToolkit;
 using Xunit;
 
@@ -113,11 +114,13 @@ namespace Nucleus.Tests
 			AtMenu();
 			ClickControl(Engine.mainScreen, 1);
 			Game.Frames(60, 0.05f);
-			typeof(Level).GetField("numberOfCombos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CurrentLevel, 3);
+			Level won = CurrentLevel;
+			typeof(Level).GetField("numberOfCombos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(won, 3);
 			Game.Frames(45, 0.05f);
-			Assert.True(CurrentLevel.IsGameWon);
+			Assert.True(won.IsGameWon);
 			Game.Frames(10, 0.05f);
 			Assert.Equal(2, Game.Private<int>(CurrentLevel, "levelID"));
+			Assert.Null(Game.Private<Sprite>(won, "textSprite"));
 			Assert.Equal("Highest_Level_Reached\t:2", File.ReadAllLines(GameEngine.MediaPath + "PlayerProfile.dat")[0]);
 
 			typeof(Level).GetField("elapsedTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CurrentLevel, 1000.0f);
@@ -174,6 +177,13 @@ namespace Nucleus.Tests
 			Assert.NotNull(select.GetRadioButton(103));
 			Assert.Null(select.GetButton(104));
 			Game.Frames(1, 0.05f);
+			// A device reset keeps the play button where the screen placed it.
+			Rectangle play = Game.Private<Rectangle>(select.GetButton(100), "Bounds");
+			SurfaceDescription size = new SurfaceDescription();
+			size.Width = 640;
+			size.Height = 480;
+			typeof(GameEngine).GetMethod("OnResetDevice", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Engine, new object[] { Game.Framework, new DeviceEventArgs(Game.Device, size) });
+			Assert.Equal(play, Game.Private<Rectangle>(select.GetButton(100), "Bounds"));
 			ClickControl(select, 102);
 			Assert.Equal(2, select.SelectedLevel);
 			ClickControl(select, 100);
@@ -186,12 +196,13 @@ namespace Nucleus.Tests
 			Game.Frames(40, 0.05f);
 			Assert.True(Game.Private<TimeSpan>(CurrentLevel, "timeLeft") < left);
 
-			// Escape on the select screen goes back to the menu.
-			AtMenu();
+			// Escape on the select screen goes back to the menu, the level staying paused.
+			Game.Key(Keys.Escape);
 			ClickControl(Engine.mainScreen, 3);
 			Game.Key(Keys.Escape);
 			Assert.True(Flag("isMainMenuShowing"));
 			Assert.False(Flag("isSelectScreenShowing"));
+			Assert.True(FrameworkTimer.IsStopped);
 		}
 
 		[Fact]
@@ -321,6 +332,13 @@ namespace Nucleus.Tests
 			Assert.True(highest >= 0 && highest + 128 <= 480, highest.ToString());
 			Assert.Equal(255, brightest);
 			Assert.True(top() >= 480);
+			tip.Dispose();
+
+			// A long frame overshoots the fade-in; a short one then starts the fade-out.
+			tip = new Tip("Get a Chain!", Game.Device);
+			foreach (float elapsed in new float[] { 3, 1, 1.1f, 3, 0.01f })
+				tip.Update(elapsed);
+			Assert.Equal(252, Game.Private<Color>(tip, "textColor").A);
 			tip.Dispose();
 		}
 	}

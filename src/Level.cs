@@ -1047,8 +1047,18 @@ namespace Nucleus
                 }
             }
 
-            // RemoveAt shifts every later combo down one index, and the live combo score resets.
+            // RemoveAt shifts every later combo down one index, so their particles' ComboIDs
+            // follow; the live combo score resets.
             combos.RemoveAt(comboNumber);
+            for (int i = comboNumber; i < combos.Count; i++)
+            {
+                Combo later = (Combo)combos[i];
+                particles[later.MainParticle].ComboID = i;
+                foreach (int j in later.ComboList)
+                {
+                    particles[j].ComboID = i;
+                }
+            }
             curComboPoints = 0;
         }
 

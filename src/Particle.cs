@@ -108,11 +108,11 @@ namespace Nucleus
 		{
 			Vector3 diff = position-otherParticle;
 			// On contact the particle is pushed back 10 units along the line from the other
-			// centre, and that offset is kept so it follows the controlling particle.
+			// centre, and it follows the controlling particle 10 units out on that side.
 			if (diff.Length() < 20.0f)
 			{
 				diff.Normalize();
-				diff.Scale(10.0f);
+				diff.Scale(-10.0f);
 				this.comboPosition = diff;
 				this.position = this.position-diff;	// updated particle's position slightly
 				this.particleState = ParticleStates.PARTICLE_CONTROLLED;	// controlled particle
@@ -147,7 +147,7 @@ namespace Nucleus
 		public void UpdateFreeParticle(float elapsed, ArrayList orbitMesh)
 		{
 			// update the orbit position
-			float index = rpm*orbitMesh.Count/60;	// index per second
+			float index = rpm*orbitMesh.Count/60.0f;	// index per second
 			time += elapsed;
 			// Time accumulates until at least one whole point is due, so at low frame times the
 			// particle steps in whole points rather than stalling.

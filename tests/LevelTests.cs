@@ -133,8 +133,8 @@ namespace Nucleus.Tests
 			Assert.Equal(100, Get<long>(level, "totalPoints"));
 			Assert.Equal(1, Get<int>(level, "numberOfCombos"));
 			Assert.Equal("+100", ((ComboText)Get<ArrayList>(level, "comboText")[0]).Text);
-			FramesUntil(level, held, ParticleStates.DEAD);
-			Assert.Equal(ParticleStates.DEAD, other.ParticleState);
+			FramesUntil(level, other, ParticleStates.DEAD);
+			Assert.Equal(ParticleStates.DEAD, held.ParticleState);
 			Assert.Equal(11, core.NumParticles);
 		}
 
@@ -164,7 +164,24 @@ namespace Nucleus.Tests
 		}
 
 		[Fact]
-		public void FreeParticleTouchingAChainShiftedByAClashJoinsAComboInTheList()
+		public void FreeParticleGoesRoundItsOrbitOnceInFifteenSecondsAtFourRpm()
+		{
+			Level level = NewLevel(1);
+			Particle p = P(level, 0);
+			Keep(level, 0);
+			p.RPM = 4;
+			int count = Get<Orbit[]>(level, "orbits")[0].OrbitMesh.Count, travelled = 0;
+			for (int i = 0; i < 750; i++)
+			{
+				int from = p.OrbitPointIndex;
+				Frames(level, 1, 0.02f);
+				travelled += (p.OrbitPointIndex - from + count) % count;
+			}
+			Assert.InRange(travelled, count * 9 / 10, count);
+		}
+
+		[Fact]
+		public void FreeParticleTouchingAChainShiftedByAClashJoinsThatChain()
 		{
 			Level level = NewLevel(1);
 			Particle held = P(level, 0), a = P(level, 1), b = P(level, 2), late = P(level, 5);
@@ -179,14 +196,16 @@ namespace Nucleus.Tests
 			ArrayList combos = Get<ArrayList>(level, "combos");
 			Assert.Equal(2, combos.Count);
 			Assert.Equal(1, a.ComboID);
+			// a stays on its side of b, which leads the chain.
+			Assert.True(a.Position.Y < b.Position.Y);
 
 			// A clash on the held particle removes combo 0; the chain moves down to index 0.
 			level.RemoveCombo(ParticleStates.DECAYING_NUCEUS, Game.Device, 0);
 			late.Position = a.Position + new Vector3(12, 0, 0);
 			Frames(level, 1, 0.02f);
 			Assert.Equal(ParticleStates.PARTICLE_CONTROLLED, late.ParticleState);
-			Assert.Equal(2, combos.Count);
-			Assert.Contains((object)5, ((Combo)combos[late.ComboID]).ComboList.ToArray());
+			Assert.Single(combos);
+			Assert.Equal(new object[] { 1, 5 }, ((Combo)combos[0]).ComboList.ToArray());
 		}
 
 		[Fact]

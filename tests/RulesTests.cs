@@ -37,10 +37,10 @@ namespace Nucleus.Tests
 			Assert.Equal(ParticleStates.FREE, p.ParticleState);
 			Assert.True(p.CollisionTestAndUpdate(new Vector3(45, 0, 0)));
 			Assert.Equal(ParticleStates.PARTICLE_CONTROLLED, p.ParticleState);
-			Assert.Equal(40, p.Position.X, 3);
-			// It then keeps its offset from the particle that controls it.
+			Assert.Equal(20, p.Position.X, 3);
+			// It then keeps to its side of the particle that controls it.
 			p.UpdateControlledParticle(new Vector3(0, 50, 0));
-			Assert.Equal(new Vector3(10, 50, 0), p.Position);
+			Assert.Equal(new Vector3(-10, 50, 0), p.Position);
 		}
 
 		[Fact]

@@ -96,7 +96,9 @@ namespace Nucleus
 			
 			pointReader.Close();
 
-			// The mesh is static, so each new Core replaces the mesh shared by every instance.
+			// The mesh is static, so each new Core replaces, and frees, the mesh shared by every
+			// instance.
+			if(centralCoreMesh != null) centralCoreMesh.Dispose();
 			centralCoreMesh = Direct3D.Mesh.Sphere(dev,coreRadius*0.25f,24,8);
 		}
 

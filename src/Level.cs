@@ -550,6 +550,11 @@ namespace Nucleus
 
         public void UpdateFreeParticles(float time, Direct3D.Device dev)
         {
+            // The freeze counts down once a frame.
+            if (frozenTime > 0)
+            {
+                frozenTime -= time;
+            }
             //Go through each particle
             foreach (Particle p in particles)
             {
@@ -721,13 +726,8 @@ namespace Nucleus
                     if (!cont)
                     {
 
-                        // While frozen, free particles that did not collide stay put and the
-                        // freeze counts down instead.
-                        if (frozenTime > 0)
-                        {
-                            frozenTime -= time;
-                        }
-                        else
+                        // While frozen, free particles that did not collide stay put.
+                        if (frozenTime <= 0)
                         {
                             p.UpdateFreeParticle(time, orbits[p.OrbitID].OrbitMesh);
                         }
@@ -752,7 +752,7 @@ namespace Nucleus
                 if (mouseLoc.Y > cur.RectY - 23 && mouseLoc.Y < cur.RectY + 23)
                 {
                     mouseLoc.Y -= 23;
-                    j = 0;
+                    j = -1;
                 }
             }
         }

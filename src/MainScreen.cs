@@ -138,6 +138,11 @@ namespace Nucleus
 				menuFont.Dispose();
 			}
 			menuFont = null;
+			if( logoSprite != null )
+			{
+				logoSprite.Dispose();
+			}
+			logoSprite = null;
 			
 		}
 		#endregion

@@ -34,7 +34,7 @@ namespace Nucleus
 		/// </summary>
 		public void generateEllipse(double a, double b, double theta)
 		{
-			double CCochoice;
+			double focalDistance;
 			double d1, d2;
 			double DXM, DYM;
 			double aa, bb, cc;
@@ -48,7 +48,7 @@ namespace Nucleus
 			double XN, YN;
 			double XM, YM;
 			double XM0, YM0;
-			double NCochoice, MCochoice;
+			double endX, endY;
 			double pixelscale;
 
 			Vector3 newPoint;
@@ -69,9 +69,9 @@ namespace Nucleus
 
 			// Focal distance, e.g. a=5, b=3 gives 4; theta then turns it into the d1 and d2
 			// offsets.
-			CCochoice = Math.Sqrt(a*a - b*b);
-			d2 = CCochoice*Math.Cos(theta*0.0174532925);         //Compute d2
-			d1 = CCochoice*Math.Sin(theta*0.0174532925);         //Compute d1
+			focalDistance = Math.Sqrt(a*a - b*b);
+			d2 = focalDistance*Math.Cos(theta*0.0174532925);         //Compute d2
+			d1 = focalDistance*Math.Sin(theta*0.0174532925);         //Compute d1
 
 			DYM = a*a - d2*d2;
 			aa  = DYM + DYM;
@@ -117,8 +117,8 @@ namespace Nucleus
 				YN = -YN;
 			}
  
-			NCochoice = Math.Floor(XN + 0.5);
-			MCochoice = Math.Floor(YN + 0.5);
+			endX = Math.Floor(XN + 0.5);
+			endY = Math.Floor(YN + 0.5);
 
 			XM = XM0 + 1.0;
 			YM = YM0 - 0.5;
@@ -129,7 +129,7 @@ namespace Nucleus
 
 			// Steps until within one unit of the arc's end point; a leftover gap is closed just
 			// below.
-			while((Math.Abs(XM0 - NCochoice) > 1) || (Math.Abs(YM0 - MCochoice) > 1))
+			while((Math.Abs(XM0 - endX) > 1) || (Math.Abs(YM0 - endY) > 1))
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
@@ -151,7 +151,7 @@ namespace Nucleus
 				Hsame -= cc;
 			}
 
-			if((XM0 != NCochoice) || (YM0 != MCochoice)) 
+			if((XM0 != endX) || (YM0 != endY)) 
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
@@ -159,12 +159,12 @@ namespace Nucleus
 
 			// Each arc starts exactly at the rounded end of the last one, so no drift carries
 			// over.
-			XM0 = NCochoice;
-			YM0 = MCochoice;
+			XM0 = endX;
+			YM0 = endY;
             
 			//Second arc
-			NCochoice = Math.Floor(Ym0 + 0.5);
-			MCochoice = Math.Floor(Ym1 + 0.5);
+			endX = Math.Floor(Ym0 + 0.5);
+			endY = Math.Floor(Ym1 + 0.5);
 
 			XM = XM0 + 0.5;
 			YM = YM0 - 1.0;
@@ -173,7 +173,7 @@ namespace Nucleus
 			Hdiff = bb + DXM - cc*XM0 - bb*YM0 - fxy;
 			Hsame = aa + aa*XM0 + cc*YM0 - cc - cc;
 
-			while((Math.Abs(XM0 - NCochoice) > 1) || (Math.Abs(YM0 - MCochoice) > 1))
+			while((Math.Abs(XM0 - endX) > 1) || (Math.Abs(YM0 - endY) > 1))
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
@@ -195,14 +195,14 @@ namespace Nucleus
 				Hsame -= cc;
 			}
 	
-			if((XM0 != NCochoice) || (YM0 != MCochoice)) 
+			if((XM0 != endX) || (YM0 != endY)) 
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
 			}
 
-			XM0 = NCochoice;
-			YM0 = MCochoice;
+			XM0 = endX;
+			YM0 = endY;
 			
 			//Third arc
 			YM1 = -fxy - DXM;
@@ -221,8 +221,8 @@ namespace Nucleus
 				YN = -YN;
 			}
 
-			NCochoice = Math.Floor(XN + 0.5);
-			MCochoice = Math.Floor(YN + 0.5);
+			endX = Math.Floor(XN + 0.5);
+			endY = Math.Floor(YN + 0.5);
 
 			XM = XM0 - 0.5;
 			YM = YM0 - 1.0;
@@ -231,7 +231,7 @@ namespace Nucleus
 			Hdiff = bb + DXM - cc*XM0 - bb*YM0 + fxy;
 			Hsame = aa - aa*XM0 - cc*YM0 + cc + cc;
 			
-			while((Math.Abs(XM0 - NCochoice) > 1) || (Math.Abs(YM0 - MCochoice) > 1))
+			while((Math.Abs(XM0 - endX) > 1) || (Math.Abs(YM0 - endY) > 1))
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
@@ -253,18 +253,18 @@ namespace Nucleus
 				Hsame += cc;
 			}
  
-			if((XM0 != NCochoice) || (YM0 != MCochoice)) 
+			if((XM0 != endX) || (YM0 != endY)) 
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
 			}
 			
-			XM0 = NCochoice;
-			YM0 = MCochoice;
+			XM0 = endX;
+			YM0 = endY;
 
 			//Fourth arc
-			NCochoice = Math.Floor(-Xm1 + 0.5);
-			MCochoice = Math.Floor(-Xm0 + 0.5);
+			endX = Math.Floor(-Xm1 + 0.5);
+			endY = Math.Floor(-Xm0 + 0.5);
 
 			XM = XM0 - 1.0;
 			YM = YM0 - 0.5;
@@ -275,7 +275,7 @@ namespace Nucleus
             
 			// This arc ends at the negated start point, so the four arcs together make half the
 			// ellipse.
-			while((Math.Abs(XM0 - NCochoice) > 1) || (Math.Abs(YM0 - MCochoice) > 1))
+			while((Math.Abs(XM0 - endX) > 1) || (Math.Abs(YM0 - endY) > 1))
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);
@@ -297,7 +297,7 @@ namespace Nucleus
 				Hsame += cc;
 			}
             
-			if((XM0 != NCochoice) || (YM0 != MCochoice)) 
+			if((XM0 != endX) || (YM0 != endY)) 
 			{
 				newPoint = new Vector3((float)(XM0*pixelscale),(float)YM0,0.0f);
 				oldPoint = AddPoint(newPoint,oldPoint);

@@ -16,7 +16,7 @@ public class HighResTimer
 
 	private	long	numberTicksPerSec	= 0;
 	private long	startTime			= 0;
-	private	long	elapsedTime			= 0;
+	private	long	previousTime		= 0;
 	private long	lastTime			= 0;
 
 	private bool	isTimerRunning		= false;
@@ -65,9 +65,9 @@ public class HighResTimer
 			return;
 		} 
 
-		// The previous reading is kept in elapsedTime, so ElapsedTime is the gap between the last
-		// two Update calls, not a running total.
-		elapsedTime = lastTime; 
+		// The previous reading is kept in previousTime, so ElapsedTime is the gap between the
+		// last two Update calls, not a running total.
+		previousTime = lastTime; 
 		if(QueryPerformanceCounter(ref lastTime) == false) 
 		{
 			throw(new InvalidOperationException("Failed to get the latest performance counter")); 
@@ -93,7 +93,7 @@ public class HighResTimer
 		{
 			// Ticks divided by ticks per second give seconds; 500000 ticks at 10000000 per second
 			// is 0.05.
-			float elapsed = ((float)(lastTime - elapsedTime) / (float)numberTicksPerSec);
+			float elapsed = ((float)(lastTime - previousTime) / (float)numberTicksPerSec);
 
 			return elapsed;
 		}

@@ -988,11 +988,11 @@ namespace Nucleus
         {
             // An entry turns true when some other combo still has a particle on that orbit. Only
             // orbits left false are set back to normal.
-            bool[] orbitNotUsed = new bool[numOrbits];
+            bool[] orbitInUse = new bool[numOrbits];
 
             for (int j = 0; j < numOrbits; j++)
             {
-                orbitNotUsed[j] = false;
+                orbitInUse[j] = false;
             }
 
             for (int i = 0; i < combos.Count; i++)
@@ -1000,14 +1000,14 @@ namespace Nucleus
                 if (i != comboNumber)
                 {
                     Combo tempCombo = (Combo)combos[i];
-                    orbitNotUsed[particles[tempCombo.MainParticle].OrbitID] = true;
+                    orbitInUse[particles[tempCombo.MainParticle].OrbitID] = true;
                 
                     if (tempCombo.ComboSize > 1)
                     {
                         ArrayList indexes = tempCombo.ComboList;
                         foreach (int j in indexes)
                         {
-                            orbitNotUsed[particles[j].OrbitID] = true;
+                            orbitInUse[particles[j].OrbitID] = true;
                         }
                     }
                 }
@@ -1027,7 +1027,7 @@ namespace Nucleus
             
             particles[temp.MainParticle].ParticleState = newState;
 
-            if (!orbitNotUsed[particles[temp.MainParticle].OrbitID])
+            if (!orbitInUse[particles[temp.MainParticle].OrbitID])
             {
                 orbits[particles[temp.MainParticle].OrbitID].OrbitState = OrbitStates.RETURNING_TO_NORMAL;
             }
@@ -1039,7 +1039,7 @@ namespace Nucleus
                     //Test if a chain link is still being used in another combo
                     particles[(int)iList[i]].ParticleState = newState;
 
-                    if (!orbitNotUsed[particles[(int)iList[i]].OrbitID])
+                    if (!orbitInUse[particles[(int)iList[i]].OrbitID])
                     {
                         orbits[particles[(int)iList[i]].OrbitID].OrbitState = OrbitStates.RETURNING_TO_NORMAL;
                     }

@@ -38,7 +38,7 @@ namespace Nucleus
 
 			//calculate locations and positions
 			int radioButtonX = sampleFramework.Device.Viewport.Width/2 - controlWidth/2;
-            int deleteX = sampleFramework.Device.Viewport.Width / 2 - 65;
+            int playButtonX = sampleFramework.Device.Viewport.Width / 2 - 65;
 			// This centres the block vertically. For example, 3 levels on a 600-high viewport: 300
 			// - (3*27 + 98)/2 = 211.
 			int radioButtonY = sampleFramework.Device.Viewport.Height/2 - ((numRadioButtons * (controlHeight + controlSpacing)) + buttonHeight*2)/2;
@@ -54,7 +54,7 @@ namespace Nucleus
 				AddRadioButton( i, 1, "Level " + (i -100).ToString(), radioButtonX, radioButtonY += controlHeight+controlSpacing, controlWidth, controlHeight, false );
 			}
 			// ID 100 is the play button, placed 73 pixels below the last radio button.
-			AddButton( 100, "Play Selected Level", deleteX, radioButtonY+=73, buttonWidth,buttonHeight );
+			AddButton( 100, "Play Selected Level", playButtonX, radioButtonY+=73, buttonWidth,buttonHeight );
 		}
 
 		#endregion

@@ -88,7 +88,7 @@ namespace Nucleus
 			logoPosition = new Vector3( device.Viewport.Width/2, 33, 0 );
 		}
 
-		#region MyRegion
+		#region Draw and Dispose
 		/// <summary>
         /// Draws the logo, the credit line, and then the dialog and its controls.
 		/// </summary>

@@ -81,10 +81,10 @@ namespace Nucleus
 			Vector3 originObject = Vector3.TransformCoordinate(pickRayOrigin, m);
 			// TransformNormal drops the translation, so the direction is rotated and scaled but
 			// not moved, unlike the origin.
-			Vector3 directionObect = Vector3.TransformNormal(pickRayDirection, m); 
+			Vector3 directionObject = Vector3.TransformNormal(pickRayDirection, m); 
 			// Test for hit between the ray origin, direction and the mesh
 			IntersectInformation intersectInformation;
-			return particleMesh.Intersect(originObject, directionObect, out intersectInformation);
+			return particleMesh.Intersect(originObject, directionObject, out intersectInformation);
 		}
 		public bool CollisionTest(Vector3 otherParticle)
 		{

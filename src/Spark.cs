@@ -13,7 +13,7 @@ namespace Nucleus
 		// Array of spark effects;
 		private const int numSparks = 48;
 		CustomVertex.PositionColored[] sparks = null;
-		Vector3[] finalPositions = null;
+		Vector3[] directions = null;
 		Vector3 triangle1;
 		Vector3 triangle2;
 		static readonly int[] sparkColors = new int[] {
@@ -31,7 +31,7 @@ namespace Nucleus
 		{
 			Random rand = new Random();
 			sparks = new CustomVertex.PositionColored[numSparks];
-			finalPositions = new Vector3[numSparks];
+			directions = new Vector3[numSparks];
 			velocity = new float[numSparks];
 			triangle1 = new Vector3(2.0f, 0.0f, 0.0f);
 			triangle2 = new Vector3(0.0f, 2.0f, 0.0f);
@@ -39,7 +39,7 @@ namespace Nucleus
 			for(int i=0; i<numSparks; i+=3)
 			{
 				double angle = i*2.0*Math.PI/numSparks;
-				finalPositions[i] = new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0.0f);
+				directions[i] = new Vector3((float)Math.Cos(angle), (float)Math.Sin(angle), 0.0f);
 				velocity[i] = 30.0f + (float)rand.NextDouble()*40.0f;
 				sparks[i] = new CustomVertex.PositionColored(position, color);
 				sparks[i+1] = new CustomVertex.PositionColored(Vector3.Subtract(position, triangle1),
@@ -70,7 +70,7 @@ namespace Nucleus
 				for(int i=0; i<numSparks; i+=3)
 				{
 					sparks[i].Position = sparks[i].Position
-						+ Vector3.Scale(finalPositions[i], velocity[i]*elapsedTime);
+						+ Vector3.Scale(directions[i], velocity[i]*elapsedTime);
 					sparks[i+1].Position = Vector3.Subtract(sparks[i].Position, 
 						triangle1);
 					sparks[i+2].Position = Vector3.Subtract(sparks[i].Position, 

@@ -9,7 +9,7 @@ namespace Nucleus
 	/// </summary>
 	public class Tip
 	{
-		#region Stuff
+		#region Fields
 
 		const float moveRate = 200.0f;
 		Microsoft.DirectX.Direct3D.Font tipFont;
@@ -18,14 +18,14 @@ namespace Nucleus
 		Vector3 tipPosition;
 		Vector3 tipCenter;
 		Rectangle tipRect;
-		Rectangle tipRect2;
+		Rectangle titleRect;
 		string tipString;
 		TipStates tipState;
 		float tipTime;
 		float startHeight;
 		float textAlpha;
 		Color textColor;
-		Color textColor2;
+		Color titleColor;
 		bool deleteMe = false;
 		public bool DeleteMe
 		{
@@ -53,14 +53,14 @@ namespace Nucleus
 
 			int left = (int)tipPosition.X - 128;
 			int top = (int)startHeight - 196 - 64;
-			tipRect2 = new Rectangle( left, top + 8, 256, 20 );
+			titleRect = new Rectangle( left, top + 8, 256, 20 );
 			tipRect = new Rectangle( left + 12, top + 34, 232, 88 );
 
 			tipState = TipStates.Paused;
 			tipTime = 3.0f;
 			textAlpha = 0.0f;
 			textColor = Color.FromArgb( 0, Color.Orange );
-			textColor2 = Color.FromArgb( 0, Color.White );
+			titleColor = Color.FromArgb( 0, Color.White );
 		}
 		/// <summary>
 		/// Runs the note panel one step per frame, with elapsedTime in seconds, through Paused,
@@ -99,13 +99,13 @@ namespace Nucleus
 				{
 					textAlpha = 255.0f;
 					textColor = Color.FromArgb(255, Color.Orange );
-					textColor2 = Color.FromArgb(255, Color.White);
+					titleColor = Color.FromArgb(255, Color.White);
 					tipState = TipStates.Steady;
 				}
 				else
 				{
 					textColor = Color.FromArgb((int)textAlpha, Color.Orange );
-					textColor2 = Color.FromArgb((int)textAlpha, Color.White );
+					titleColor = Color.FromArgb((int)textAlpha, Color.White );
 				}
 
 				
@@ -124,13 +124,13 @@ namespace Nucleus
 				if( textAlpha <= 0.0f )
 				{
 					textColor = Color.FromArgb(0, Color.Orange );
-					textColor2 = Color.FromArgb(0, Color.White );
+					titleColor = Color.FromArgb(0, Color.White );
 					tipState = TipStates.Falling;
 				}
 				else
 				{
 					textColor = Color.FromArgb((int)textAlpha, Color.Orange );
-					textColor2 = Color.FromArgb((int)textAlpha, Color.White );
+					titleColor = Color.FromArgb((int)textAlpha, Color.White );
 				}
 			}			
 			else if( tipState == TipStates.Falling )
@@ -177,7 +177,7 @@ namespace Nucleus
 		{
 			tipSprite.Begin(SpriteFlags.AlphaBlend );
 			tipSprite.Draw( tipTexture, tipCenter, tipPosition, Color.FromArgb(-1426063361 ) ); //semitransparent white 0xAAFFFFFF is too large for a signed int, so it is written as a negative number
-			tipFont.DrawText(tipSprite, "Lab Notes:", tipRect2, DrawTextFormat.Center | DrawTextFormat.NoClip, textColor2 );
+			tipFont.DrawText(tipSprite, "Lab Notes:", titleRect, DrawTextFormat.Center | DrawTextFormat.NoClip, titleColor );
 			tipFont.DrawText(tipSprite, tipString, tipRect, DrawTextFormat.WordBreak | DrawTextFormat.Center | DrawTextFormat.NoClip, textColor );
 			tipSprite.End();
 		}

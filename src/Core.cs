@@ -44,7 +44,7 @@ namespace Nucleus
 			numParticles = maxParticles;
             
 			Random rand = new Random();
-			string[] fString = new string[3];
+			string[] fString;
 			StreamReader pointReader = null;
 			Color tmpColor;
 			Vector3 tmpVector;

@@ -137,7 +137,7 @@ namespace Nucleus{
 			}
 
 			// Enable PUREDEVICE if possible
-			if (caps.DeviceCaps.SupportsPureDevice && (((int)settings.BehaviorFlags & (int)CreateFlags.HardwareVertexProcessing) != 0)) {
+			if (caps.DeviceCaps.SupportsPureDevice && ((settings.BehaviorFlags & CreateFlags.HardwareVertexProcessing) != 0)) {
 				// A pure device is only requested together with hardware vertex processing.
 				settings.BehaviorFlags = settings.BehaviorFlags | CreateFlags.PureDevice;
 			}
@@ -151,7 +151,7 @@ namespace Nucleus{
 		private void OnCreateDevice(object sender, DeviceEventArgs e){
 			// Get the user profile
 			StreamReader readProfile = new StreamReader(MediaPath + "PlayerProfile.dat");
-			string[] words = new string[2];
+			string[] words;
 			// The profile must have at least two lines of the form "name:number"; a missing line
 			// or colon throws here, and the value after the colon must parse as an integer.
 			words = readProfile.ReadLine().Split(':');
@@ -159,9 +159,6 @@ namespace Nucleus{
 			words = readProfile.ReadLine().Split(':');
 			profileSandboxScore = Convert.ToInt32(words[1]);
 			readProfile.Close();
-
-			// Get the back buffer description
-			SurfaceDescription d = e.BackBufferDescription;
 
 			// Create the font
 			startFont = new Microsoft.DirectX.Direct3D.Font(e.Device, new System.Drawing.Font("Impact", 64));
@@ -194,7 +191,7 @@ namespace Nucleus{
 			SurfaceDescription d = e.BackBufferDescription;
 	
 			// Setup the camera's projection parameters
-			float aspectRatio = (float)d.Width / (float)d.Height;			
+			float aspectRatio = (float)d.Width / d.Height;			
 			// Quarter-pi field of view with a very large far plane; at 640x480 the aspect ratio is
 			// 1.333.
 			projection = e.Device.Transform.Projection = Matrix.PerspectiveFovLH((float)Math.PI/4, aspectRatio, 0.1f, 1000000.0f);
@@ -436,10 +433,10 @@ namespace Nucleus{
 				Color c;
 
 				if (currentLevel.IsGameWon) {
-					t = String.Format("Level Complete!");
+					t = "Level Complete!";
 					c = Color.White;
 				} else {
-					t = String.Format("Game Over!!");
+					t = "Game Over!!";
 					c = Color.Yellow;
 				}
 				startFont.DrawText(null, t, new System.Drawing.Rectangle(Point.Empty, new Size(width, height)), DrawTextFormat.Center | DrawTextFormat.VerticalCenter | DrawTextFormat.NoClip, c);
@@ -472,9 +469,8 @@ namespace Nucleus{
 				return;
 			}
 			
-			// Enum values are compared as integers; other buttons, menus and select screen do
-			// nothing here.
-			if ((int)MouseButtons.Left == (int)e.Button && !isMainMenuShowing && !isSelectScreenShowing)
+			// Other buttons, menus and select screen do nothing here.
+			if (e.Button == MouseButtons.Left && !isMainMenuShowing && !isSelectScreenShowing)
 			{
 				if (isCreditsShowing)
 				return;
@@ -489,7 +485,7 @@ namespace Nucleus{
 		// Called when the mouse button is let go
 		//-----------------------------
 		void OnMouseUp(object sender, MouseEventArgs e){
-			if (((int)MouseButtons.Left == (int)e.Button) && !isMainMenuShowing && !isSelectScreenShowing && !isCreditsShowing)
+			if ((e.Button == MouseButtons.Left) && !isMainMenuShowing && !isSelectScreenShowing && !isCreditsShowing)
 			{
 				if (isInstructionsShowing)
 				return;

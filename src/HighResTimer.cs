@@ -93,9 +93,7 @@ public class HighResTimer
 		{
 			// Ticks divided by ticks per second give seconds; 500000 ticks at 10000000 per second
 			// is 0.05.
-			float elapsed = ((float)(lastTime - previousTime) / (float)numberTicksPerSec);
-
-			return elapsed;
+			return (float)(lastTime - previousTime) / numberTicksPerSec;
 		}
 	}
 
@@ -106,9 +104,7 @@ public class HighResTimer
 	{
 		get
 		{
-			float timeRunning = ((float)(lastTime - startTime) / (float)numberTicksPerSec);
-
-			return timeRunning;
+			return (float)(lastTime - startTime) / numberTicksPerSec;
 		}
 	}
 }

@@ -117,7 +117,7 @@ namespace Nucleus
             // Lines are read in fixed order and each value is the text after the line's first
             // colon. The order must match the file: orbits, particles per orbit, RPM, time limit,
             // decay rate, inner core flag, grow velocity, colours, goals, goal text.
-            string [] tokens = new string[2];
+            string[] tokens;
 
             tokens = o.ReadLine().Split(':');
             numOrbits = Convert.ToInt32(tokens[1]);
@@ -1202,8 +1202,7 @@ namespace Nucleus
             get
             {
 
-                TimeSpan secs = timeLeft;
-                return secs.ToString();
+                return timeLeft.ToString();
             }
         }
 

@@ -677,7 +677,7 @@ namespace Nucleus{
 					sampleFramework.Window.MouseUp += new MouseEventHandler(me.OnMouseUp);
 
 					// Create the device
-					sampleFramework.CreateDevice(0, true, 640, 480, me);
+					sampleFramework.CreateDevice(0, true, 640, Constants.game_height, me);
 					//for us, parameter 0 is because in the Device Manager, our hardware is a device 0 display adapter
 
 					// initialization functions need to be called after creating the game window

@@ -38,7 +38,7 @@ namespace Nucleus
 
 			//calculate locations and positions
 			int radioButtonX = sampleFramework.Device.Viewport.Width/2 - controlWidth/2;
-            int playButtonX = sampleFramework.Device.Viewport.Width / 2 - 65;
+            int playButtonX = sampleFramework.Device.Viewport.Width / 2 - buttonWidth/2;
 			// This centres the block vertically. For example, 3 levels on a 600-high viewport: 300
 			// - (3*27 + 98)/2 = 211.
 			int radioButtonY = sampleFramework.Device.Viewport.Height/2 - ((numRadioButtons * (controlHeight + controlSpacing)) + buttonHeight*2)/2;
@@ -99,7 +99,7 @@ namespace Nucleus
 			{
 				GetRadioButton( i ).SetLocation( radioButtonX, radioButtonY+=(controlHeight+controlSpacing) );
 			}
-			GetButton( 100 ).SetLocation( desc.Width / 2 - 65, radioButtonY+=73 );
+			GetButton( 100 ).SetLocation( desc.Width / 2 - buttonWidth/2, radioButtonY+=73 );
 		}
 
 		/// <summary>

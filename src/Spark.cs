@@ -86,8 +86,8 @@ namespace Nucleus
 			dev.RenderState.ColorVertex = true;	// lighting disabled first and then enabled
 			dev.RenderState.Lighting = false;
 
-			// 48 vertices make 16 triangles in the list, so the count must follow numSparks.
-			dev.DrawUserPrimitives(PrimitiveType.TriangleList, 16, sparks);
+			// Each three of the numSparks vertices make one triangle of the list.
+			dev.DrawUserPrimitives(PrimitiveType.TriangleList, numSparks / 3, sparks);
 			dev.RenderState.Lighting = true;		// enable light for drawing other stuff
 		}
 	}

@@ -52,7 +52,7 @@ namespace Nucleus.Tests
 			Framework.Window.MouseMove += (MouseEventHandler)Handler(typeof(MouseEventHandler), "OnMouseMove");
 			Framework.Window.MouseDown += (MouseEventHandler)Handler(typeof(MouseEventHandler), "OnMouseDown");
 			Framework.Window.MouseUp += (MouseEventHandler)Handler(typeof(MouseEventHandler), "OnMouseUp");
-			Framework.CreateDevice(0, true, 640, 480, Engine);
+			Framework.CreateDevice(0, true, 640, Constants.game_height, Engine);
 			typeof(GameEngine).GetMethod("InitializeMenus", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Engine, new object[] { Framework.Device });
 			Engine.sounds = new SoundEngine(Framework.Window);
 		}

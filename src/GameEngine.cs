@@ -276,7 +276,7 @@ namespace Nucleus{
 
 			// Turn off menu music
 			sounds.StopTheMusic();
-			int songNum;	// the num of soon name
+			int songNum;	// the number of the soundtrack
 
 			// Load Level
 			if (currentLevel != null){

@@ -112,38 +112,38 @@ namespace Nucleus
             this.sounds = sounds;
 
             //load level resources
-            StreamReader o = new StreamReader(GameEngine.MediaPath + @"Level" + level + @".lvl");
+            StreamReader levelReader = new StreamReader(GameEngine.MediaPath + @"Level" + level + @".lvl");
 
             // Lines are read in fixed order and each value is the text after the line's first
             // colon. The order must match the file: orbits, particles per orbit, RPM, time limit,
             // decay rate, inner core flag, grow velocity, colours, goals, goal text.
             string[] tokens;
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             numOrbits = Convert.ToInt32(tokens[1]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             maxParticlesPerOrbit = Convert.ToInt32(tokens[1]);
-            tokens = o.ReadLine().Split(':'); 
+            tokens = levelReader.ReadLine().Split(':'); 
             particleRPM = Convert.ToInt32(tokens[1]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             maxTime = Convert.ToSingle(tokens[1]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             coreDecayRate = Convert.ToInt32(tokens[1]);
             decayTime = coreDecayRate;
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             innerCoreOnly = Convert.ToBoolean(tokens[1]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             growVelocity = Convert.ToSingle(tokens[1]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             numColors = Convert.ToInt32(tokens[1]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             // The goals line holds seven colon-separated values after its key: points, combos,
             // clusters, cluster size, chains, best combo points, cascades.
             levelGoals = new long[7];
@@ -155,11 +155,11 @@ namespace Nucleus
             levelGoals[5] = Convert.ToInt64(tokens[6]);
             levelGoals[6] = Convert.ToInt64(tokens[7]);
 
-            tokens = o.ReadLine().Split(':');
+            tokens = levelReader.ReadLine().Split(':');
             // Only the text up to the next colon is kept, so the goal text cannot contain a colon.
             textGoal = tokens[1];
 
-            o.Close();
+            levelReader.Close();
 
             // Only these levels show a tip; others leave tip null and Draw skips it.
             switch (level)
@@ -410,11 +410,11 @@ namespace Nucleus
                 if (particles[selectedParticleID].OrbitID > 0)
                 {
                     //Go through your children
-                    Combo o = (Combo)combos[particles[selectedParticleID].ComboID];
-                    if (o.ComboSize > 1)
+                    Combo heldCombo = (Combo)combos[particles[selectedParticleID].ComboID];
+                    if (heldCombo.ComboSize > 1)
                     {
 
-                        foreach (int w in o.ComboList)
+                        foreach (int w in heldCombo.ComboList)
                         {
                             if (particles[w].OrbitID < particles[selectedParticleID].OrbitID && maxDistance > orbits[particles[w].OrbitID].MaxSize)
                             {

@@ -80,16 +80,16 @@ namespace Nucleus
 			Vector3 vDist = vOrigin-pos;
 			// The full width is twice the distance from the centre, clamped to 15..2*maxSize; with
 			// maxSize 100 a point 30 away gives width 60.
-			double curWidth = 2.0f*vDist.Length();
-			curWidth = System.Math.Min(curWidth, 2.0*maxSize);
-			return System.Math.Max(15.0, curWidth);
+			double width = 2.0f*vDist.Length();
+			width = System.Math.Min(width, 2.0*maxSize);
+			return System.Math.Max(15.0, width);
 		}
 		public double GetHeight(double width)
 		{
 			// Width and height always sum to 2*maxSize unless a clamp bites; with maxSize 100 and
 			// width 60 the height is 140.
-			double curHeight = System.Math.Max(15.0, 2.0*maxSize-width);
-			return System.Math.Min(2.0*maxSize, curHeight);
+			double height = System.Math.Max(15.0, 2.0*maxSize-width);
+			return System.Math.Min(2.0*maxSize, height);
 		}
 		public void UpdateEllipse(double a, double b, double theta)
 		{
